@@ -59,8 +59,8 @@ namespace KNmIccosBD
 
         /// <summary>
         /// The catch order matters because FaultException derives from CommunicationException. A
-        /// fault reported by the service must be caught first, or it would trigger a re-login and a
-        /// repeated update.
+        /// fault reported by the service must be caught first, or it would trigger a re-login and hide
+        /// the service's text.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -77,17 +77,15 @@ namespace KNmIccosBD
             }
             catch (CommunicationException cex)
             {
-                // The request is retried once after re-login. An exception from the retry is not
-                // handled by the sibling catch clauses and reaches the caller unwrapped.
+                // The server may have applied the delta before the connection dropped, so it is not
+                // sent again: the session is restored and the caller gets the inactivity text.
                 InicializaServer();
-                object res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return res == null ? DBNull.Value : res;
+                throw new COMException(cex.GetType().FullName + Message);
             }
             catch (TimeoutException tex)
             {
                 InicializaServer();
-                object res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return res == null ? DBNull.Value : res;
+                throw new COMException(tex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -301,13 +299,15 @@ namespace KNmIccosBD
 
         /// <summary>
         /// The values are stored before the channel is built, so a later re-login can use the same
-        /// endpoint. The call replaces the current channel.
+        /// endpoint. The call aborts and replaces the current channel.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
             KactusDiscovery.ServiceWrapper<ServiceReference.IKNmIccosWCF> com_Wrap = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmIccosWCF>(valueA, valueB);
+            if (this.com != null)
+                ((IClientChannel)(this.com)).Abort();
             this.com = com_Wrap.Channel;
         }
 
@@ -532,8 +532,8 @@ namespace KNmIccosBD
         }
 
         /// <summary>
-        /// A communication error or timeout triggers one re-login and a repeat of the SQL call. A
-        /// statement that reached the server before the failure may therefore run twice.
+        /// A communication error or timeout triggers one re-login, and the caller gets the inactivity
+        /// text. The SQL call is not repeated, as the statement may have run before the failure.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -552,22 +552,12 @@ namespace KNmIccosBD
             catch (CommunicationException cex)
             {
                 InicializaServer();
-                // The input is cast again because vDataIN from the try block is out of scope in
-                // this catch.
-                object[] vDataIN = (object[])pDataIN;
-                object[] vDataOut;
-                int res = com.EjecutarSQL(vDataIN, out vDataOut, out pStError);
-                pDataOUT = vDataOut;
-                return res;
+                throw new COMException(cex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException tex)
             {
                 InicializaServer();
-                object[] vDataIN = (object[])pDataIN;
-                object[] vDataOut;
-                int res = com.EjecutarSQL(vDataIN, out vDataOut, out pStError);
-                pDataOUT = vDataOut;
-                return res;
+                throw new COMException(tex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

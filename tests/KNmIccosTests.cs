@@ -139,7 +139,14 @@ namespace KNmIccosBD.Tests
 
             Restart();
             Assert.Equal(packet, midas.AS_GetRecords("dspRelogin", -1, out count, 0, "", ref parameters, ref owner));
+            // Updates and statements that may have reached the server are not sent again.
             Restart();
+            Assert.EndsWith("ingrese nuevamente", Assert.Throws<COMException>(
+                () => midas.AS_ApplyUpdates("dspRelogin", new byte[] { 8 }, 0, out count, ref owner)).Message);
+            Assert.Equal(packet, midas.AS_GetRecords("dspRelogin", -1, out count, 0, "", ref parameters, ref owner));
+            Restart();
+            Assert.EndsWith("ingrese nuevamente", Assert.Throws<COMException>(
+                () => client.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error)).Message);
             Assert.Equal(0, client.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
             Assert.Equal("SELECT 2", ((object[])dataOut)[1]);
             Restart();
