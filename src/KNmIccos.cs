@@ -29,10 +29,10 @@ namespace KNmIccosBD
         private object g_data_in, g_data_out;
         private string g_Txterror;
         /// <summary>
-        /// These are the endpoint values from the last Set_Appserver call, kept so a re-login can
+        /// These are the host and port from the last Set_Appserver call, kept so a re-login can
         /// rebuild the channel.
         /// </summary>
-        private string g_valueA, g_valueB;
+        private string g_host, g_port;
         /// <summary>
         /// This user-facing inactivity text is appended to the exception type name when a timeout
         /// or communication error is not retried.
@@ -51,7 +51,7 @@ namespace KNmIccosBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -303,8 +303,8 @@ namespace KNmIccosBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_host = valueA;
+            this.g_port = valueB;
             KactusDiscovery.ServiceWrapper<ServiceReference.IKNmIccosWCF> com_Wrap = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmIccosWCF>(valueA, valueB);
             if (this.com != null)
                 ((IClientChannel)(this.com)).Abort();
