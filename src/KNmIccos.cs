@@ -14,7 +14,7 @@ namespace KNmIccosBD
     [ClassInterface(ClassInterfaceType.AutoDual),
     Guid("ECA4BDCF-C9AE-4DA3-B62E-0F8649E333D8"),
     ProgId("KNmIccosBD.KNmIccos")]
-    [System.Runtime.InteropServices.ComVisible(true)]
+    [ComVisible(true)]
     public class KNmIccos : IKNmIccos, IAppServer, IDisposable
     {
         /// <summary>
@@ -106,7 +106,7 @@ namespace KNmIccosBD
             if (Params is DBNull)
                 Params = "";
             object[] vParams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 vParams = (object[])Params;
             else
             {
@@ -125,14 +125,14 @@ namespace KNmIccosBD
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vParams, ref OwnerData);
                 Params = "";
                 return res;
             }
-            catch (TimeoutException tex)
+            catch (TimeoutException)
             {
                 // Unlike most other methods, a timeout here is retried after re-login instead of
                 // being reported with the inactivity message.
@@ -164,18 +164,16 @@ namespace KNmIccosBD
             }
             try
             {
-                object res = com.AS_DataRequest(ProviderName, vData);
-                return res;
+                return com.AS_DataRequest(ProviderName, vData);
             }
             catch (FaultException fex)
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
-                object res = com.AS_DataRequest(ProviderName, vData);
-                return res;
+                return com.AS_DataRequest(ProviderName, vData);
             }
             catch (TimeoutException tex)
             {
@@ -192,18 +190,16 @@ namespace KNmIccosBD
         {
             try
             {
-                object res = com.AS_GetProviderNames();
-                return res;
+                return com.AS_GetProviderNames();
             }
             catch (FaultException fex)
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
-                object res = com.AS_GetProviderNames();
-                return res;
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException tex)
             {
@@ -219,18 +215,16 @@ namespace KNmIccosBD
         {
             try
             {
-                object res = com.AS_GetParams(ProviderName, ref OwnerData);
-                return res;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException fex)
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
-                object res = com.AS_GetParams(ProviderName, ref OwnerData);
-                return res;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException tex)
             {
@@ -246,18 +240,16 @@ namespace KNmIccosBD
         {
             try
             {
-                object res = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return res;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException fex)
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
-                object res = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return res;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException tex)
             {
@@ -402,8 +394,7 @@ namespace KNmIccosBD
         {
             try
             {
-                DateTime res = com.BuscarFechaServidor();
-                return res;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException fex)
             {
@@ -428,7 +419,6 @@ namespace KNmIccosBD
             try
             {
                 com.ActualizarSalidas(pStCodProg);
-                return;
             }
             catch (FaultException fex)
             {
@@ -459,7 +449,6 @@ namespace KNmIccosBD
                 object[] vDataOUT;
                 com.BuscarPathProgramaArreglo(vArrPrograma, pStParams, pStTipUsua, pStCodUsua, out vDataOUT);
                 pDataOUT = vDataOUT;
-                return;
             }
             catch (FaultException fex)
             {
@@ -484,8 +473,7 @@ namespace KNmIccosBD
             try
             {
                 object[] vDataIN = (object[])pDataIN;
-                int res = com.GenerarRMT(vDataIN);
-                return res;
+                return com.GenerarRMT(vDataIN);
             }
             catch (FaultException fex)
             {
@@ -511,7 +499,6 @@ namespace KNmIccosBD
             {
                 object[] vDataIN = (object[])pDataIN;
                 com.AsignaEmpresa(vDataIN);
-                return;
             }
             catch (FaultException fex)
             {
